@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using Xunit;
 
@@ -55,10 +56,9 @@ namespace Keysight.IINA.mmWave.Config.Tests
             {
                 new AppConfigTweaker(path, "CiuType", "Reference").Config();
 
-                var settings = XDocument.Load(path).Root.Element("appSettings").Elements("add");
-                Assert.Collection(settings,
-                    s => Assert.Equal(("CiuType", "Reference"), ((string)s.Attribute("key"), (string)s.Attribute("value"))),
-                    s => Assert.Equal(("Port", "5025"), ((string)s.Attribute("key"), (string)s.Attribute("value"))));
+                var settings = XDocument.Load(path).Root.Element("appSettings").Elements("add")
+                    .Select(s => ((string)s.Attribute("key"), (string)s.Attribute("value")));
+                Assert.Equal(new[] { ("CiuType", "Reference"), ("Port", "5025") }, settings);
             }
             finally
             {
